@@ -117,6 +117,7 @@ public class PointAndClickMouse : MonoBehaviour
 		
 		AbsoluteRotationY = _rotationY;
 
+		_activated = false;
 		Transition = false;
 	}
 }

@@ -229,7 +229,7 @@ namespace Assets.Navigation.Scripts {
 
             // Create buttons
             var navigationBtnIndex = GUILayout.SelectionGrid(selectedIndex, enabledModes.Select(nm => nm.ToDescription()).ToArray(), enabledModes.Count);
-            var newMode = enabledModes[navigationBtnIndex];
+            var newMode = navigationBtnIndex < 0 ? _currentNavigationMode : enabledModes[navigationBtnIndex];
             // On button selection
             if (newMode != _currentNavigationMode) {
                 SetCurrentNavigationMode(newMode);
@@ -241,13 +241,13 @@ namespace Assets.Navigation.Scripts {
 
         public void SetCurrentNavigationMode(ENavigationMode navigationMode, PointAndClickPin destinationPin = null) {
             if (navigationMode == ENavigationMode.PointAndClickAuto && PointAndClickGraph != null) {
-                PointAndClickGraph.ChangeCameraMode(PointAndClickGraph.ECameraMoveMode.Auto, immediateChange: true);
+                PointAndClickGraph.ChangeCameraMode(PointAndClickGraph.ECameraMoveMode.Auto, force: true);
             }
             else {
                 if (PointAndClickGraph != null) {
                     PointAndClickGraph.ShowPins = navigationMode == ENavigationMode.PointAndClick;
-                    PointAndClickGraph.ChangeCameraMode(_currentSettings.PointAndClickMouseRotateEnabled ? PointAndClickGraph.ECameraMoveMode.Manual : PointAndClickGraph.ECameraMoveMode.None,
-                        destinationPin : destinationPin);
+                    PointAndClickGraph.ChangeCameraMode(_currentSettings.PointAndClickMouseRotateEnabled ? PointAndClickGraph.ECameraMoveMode.Free : PointAndClickGraph.ECameraMoveMode.Locked,
+                        destination : destinationPin);
                 }
             }
 

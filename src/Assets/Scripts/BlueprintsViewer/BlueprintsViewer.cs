@@ -269,7 +269,8 @@ namespace Assets.Scripts.BlueprintsViewer
 			_camera.transform.rotation	= _srcRot;
 			_camera.projectionMatrix	= _srcMat;
 			
-			EventBlueprintClosed();
+			if (EventBlueprintClosed != null)
+				EventBlueprintClosed();
 			
 			StartCoroutine(FadeOutBlueprint(true));
 			
@@ -338,7 +339,8 @@ namespace Assets.Scripts.BlueprintsViewer
 			this._camera.transform.rotation = toAuto ? this._autoSrcRot : this._srcRot;
 			this._camera.projectionMatrix = this._srcMat;
 			
-			EventBlueprintClosed();
+			if (EventBlueprintClosed != null)
+				EventBlueprintClosed();
 			
 			this._isShowingBluePrint = false;
 			this._camera.GetComponent<PointAndClickMouse>().enabled	= true;
