@@ -18,14 +18,10 @@ namespace Tests
 		public readonly string Data;
 		readonly StringWriter _out = new StringWriter();
 
-		public Walkthrough(params string[] options) : this(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), options)
+		public Walkthrough(params string[] options)
 		{
-		}
-
-		public Walkthrough(string data, params string[] options)
-		{
-			Data = data;
-			Demo = new Demo(options.Concat(new[] { "--data", data }).ToArray(), _out);
+			Data = options.SkipWhile(o => o != "--data").Skip(1).FirstOrDefault() ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			Demo = new Demo(options.Concat(new[] { "--data", Data }).ToArray(), _out);
 		}
 
 		public Demo Demo { get; private set; }
