@@ -122,7 +122,7 @@ namespace Tests
 			{
 				string screen = walkthrough.Run(clicks[i], "screen");
 				Assert.Equal(new[] { cameras[i] }, Walkthrough.Cameras(screen));
-				Assert.Single(Walkthrough.Lines(screen, "texture GUI Nav Mode Button: ").Where(l => l.Contains("-active")));
+				Assert.Single(Walkthrough.Lines(screen, "texture GUI Nav Mode Button: "), l => l.Contains("-active"));
 				Assert.Contains(active[i], screen);
 			}
 
