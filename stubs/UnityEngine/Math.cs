@@ -355,10 +355,6 @@ namespace UnityEngine
 			this.a = a;
 		}
 
-		public Color(float r, float g, float b) : this(r, g, b, 1f)
-		{
-		}
-
 		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 

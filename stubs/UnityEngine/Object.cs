@@ -86,10 +86,6 @@ namespace UnityEngine
 		internal bool inScene;
 		readonly Transform _transform;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -199,7 +195,6 @@ namespace UnityEngine
 		public Transform transform { get { return go.transform; } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
 		public override string name
 		{
@@ -372,7 +367,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
 		public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
 		public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
-		public int childCount { get { return children.Count; } }
 
 		public Vector3 position
 		{
