@@ -103,10 +103,10 @@ public class FPSCtrl : MonoBehaviour
 		// Déplacer l'axe vertical relatif à la position de la souris
 		CamObjY.transform.Rotate(Vector3.up, rawMouseX * RatioRotation.x);
 		// Déplacer l'axe horizontal relatif à la position de la souris
-		Cam.transform.Rotate(Cam.transform.right, -rawMouseY * RatioRotation.y);
+		Cam.transform.Rotate(Cam.transform.right, -rawMouseY * RatioRotation.y, Space.World);
 
 		// Annuler la rotation si l'angle de vue sort des limites
         if ((Cam.transform.rotation.eulerAngles.x < 300f && Cam.transform.rotation.eulerAngles.x > 200f) || (Cam.transform.rotation.eulerAngles.x > 0f && Cam.transform.rotation.eulerAngles.x < 250f && Cam.transform.rotation.eulerAngles.x > 60f))
-            Cam.transform.Rotate(Cam.transform.right, rawMouseY * RatioRotation.y);
+            Cam.transform.Rotate(Cam.transform.right, rawMouseY * RatioRotation.y, Space.World);
 	}
 }

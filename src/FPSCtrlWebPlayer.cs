@@ -89,10 +89,10 @@ public class FPSCtrlWebPlayer : MonoBehaviour
 		// Deplacer l'axe vertical relatif à la position de la souris
 		camObjY.transform.Rotate(Vector3.up, rawMouseX * ratioRotationX);
 		// Deplacer l'axe horizontal relatif à la position de la souris
-		cam.transform.Rotate(cam.transform.right, -rawMouseY * ratioRotationY);
+		cam.transform.Rotate(cam.transform.right, -rawMouseY * ratioRotationY, Space.World);
 
 		// Annuler la rotation si l'angle de vue sort des limites
 		if ((cam.transform.rotation.eulerAngles.x < 300f && cam.transform.rotation.eulerAngles.x > 200f) || (cam.transform.rotation.eulerAngles.x > 0f && cam.transform.rotation.eulerAngles.x < 250f && cam.transform.rotation.eulerAngles.x > 60f))
-			cam.transform.Rotate (cam.transform.right, rawMouseY * ratioRotationY);
+			cam.transform.Rotate (cam.transform.right, rawMouseY * ratioRotationY, Space.World);
 	}
 }

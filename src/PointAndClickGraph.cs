@@ -116,6 +116,8 @@ public class PointAndClickGraph : MonoBehaviour
 		}
 		else if (CameraMode != PointAndClickGraph.ECameraMoveMode.Auto)
 		{
+			if (CurrentPin != null)
+				CurrentPin.ShowTargets();
 			return;
 		}
 

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -110,6 +111,39 @@ namespace Tests
 
 			walkthrough.Run("scroll -10", "wait 5");
 			Assert.InRange(aerial.position.magnitude, 195f, 200.1f);
+		}
+
+		[Fact]
+		public void ZoomingGoesAlongTheViewSoTheElevationStaysAndADragStillChangesIt()
+		{
+			var walkthrough = new Walkthrough();
+			walkthrough.Run("gui Vue aérienne", "scroll 5", "wait 3");
+			Transform aerial = Walkthrough.Find("AerialCamera");
+			Assert.Equal(31f, aerial.eulerAngles.x, 0);
+
+			walkthrough.Run("drag 500 300 500 100 10", "wait 3");
+			float elevation = aerial.eulerAngles.x;
+			Assert.InRange(elevation, 40f, 64.2f); // MaxDotY 0.9
+
+			walkthrough.Run("scroll -5", "wait 3");
+			Assert.InRange(aerial.position.magnitude, 100f, 200.1f);
+			Assert.Equal(elevation, aerial.eulerAngles.x, 0);
+		}
+
+		[Fact]
+		public void AfterATurnPitchingTheWalkViewLeavesNoRollAndStopsAtItsLimits()
+		{
+			var walkthrough = new Walkthrough();
+			walkthrough.Run("move 300 0 10", "move 0 20000 30");
+			Transform camera = Walkthrough.Find("WalkCamera");
+			Assert.InRange(Math.Min(camera.eulerAngles.z, 360f - camera.eulerAngles.z), 0f, 0.1f);
+			Assert.InRange(camera.eulerAngles.x, 300f, 310f);
+
+			walkthrough = new Walkthrough("--webplayer");
+			walkthrough.Run("drag 500 300 800 300 10", "drag 500 300 500 900 30");
+			camera = Walkthrough.Find("WalkCamera");
+			Assert.InRange(Math.Min(camera.eulerAngles.z, 360f - camera.eulerAngles.z), 0f, 0.1f);
+			Assert.InRange(camera.eulerAngles.x, 300f, 310f);
 		}
 
 		[Fact]

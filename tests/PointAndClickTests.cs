@@ -93,6 +93,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void BackFromTheTourAtAStopThePinsLinkedThereShowAndTravel()
+		{
+			var walkthrough = new Walkthrough();
+			string screen = walkthrough.Run("gui Automatique", "wait 4.3", "click 500 300", "wait 1", "screen");
+			Assert.Equal("NavPin #02", Graph.CurrentPin.name);
+			Assert.Equal(new[] { "texture pin(Clone)(Clone): pin [880 214.4 32 32] a=0.5" }, Walkthrough.Lines(screen, "texture pin("));
+
+			walkthrough.Run("click 896 230", "wait 3");
+			Assert.Equal("NavPin #04", Graph.CurrentPin.name);
+		}
+
+		[Fact]
 		public void ImmersiveTurnsTheCameraWithTheDeviceAndTactileGivesTheMouseBack()
 		{
 			var walkthrough = new Walkthrough();

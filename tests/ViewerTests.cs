@@ -39,6 +39,62 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheMenusShowOnlyInPointsOfInterestAndAutomatique()
+		{
+			var walkthrough = new Walkthrough();
+			Assert.DoesNotContain("GUI Switch Menu", walkthrough.Screen());
+
+			string aerial = walkthrough.Run("gui Points d'intérêt", "click 844 517", "wait 4", "gui Vue aérienne", "click 926 715", "wait 6", "screen");
+			Assert.DoesNotContain("GUI Switch Menu", aerial);
+			Assert.DoesNotContain("WhiteMask", aerial);
+
+			Assert.Contains("level0-normal", walkthrough.Run("gui Points d'intérêt", "screen"));
+			Assert.DoesNotContain("GUI Switch Menu", walkthrough.Run("click 100 518", "screen"));
+		}
+
+		[Fact]
+		public void AJumpToAnotherPinLeavesOnlyThatPinsMenu()
+		{
+			var walkthrough = new Walkthrough();
+			string screen = walkthrough.Run("url demo://scene=T2&pin=NavPin+%2303", "wait 2", "url demo://scene=T2&pin=NavPin+%2305", "wait 2", "screen");
+
+			Assert.Equal(new[] { "texture GUI Switch Menu BG: bg0 [1003 747 1 1] a=0.5" }, Walkthrough.Lines(screen, "texture GUI Switch Menu"));
+		}
+
+		[Fact]
+		public void TheTourWaitsForAShownBlueprintAndTurningAutomaticClosesIt()
+		{
+			var walkthrough = new Walkthrough();
+			string shown = walkthrough.Run("gui Automatique", "wait 4.3", "click 926 715", "wait 10", "screen");
+			Transform camera = Walkthrough.Find("PointAndClickCamera");
+			Walkthrough.Near(new Vector3(10f, 40f, 0f), camera.position);
+			Assert.Equal(1f, Walkthrough.Alpha(shown, "Level0"));
+
+			string closed = walkthrough.Run("click 926 715", "wait 6", "screen");
+			Walkthrough.Near(new Vector3(10f, 6f, -10f), camera.position);
+			Assert.DoesNotContain("WhiteMask", closed);
+			walkthrough.Run("wait 8");
+			Assert.True(Vector3.Distance(new Vector3(10f, 6f, -10f), camera.position) > 1f);
+
+			walkthrough = new Walkthrough();
+			string idle = walkthrough.Run("gui Points d'intérêt", "click 844 517", "wait 4", "click 926 715", "wait 25", "screen");
+			Assert.Contains("[Automatique]", idle);
+			Assert.DoesNotContain("WhiteMask", idle);
+			Assert.True(Vector3.Distance(new Vector3(10f, 40f, 0f), Walkthrough.Find("PointAndClickCamera").position) > 1f);
+		}
+
+		[Fact]
+		public void AnotherModeClosesTheShownBlueprintAtOnce()
+		{
+			var walkthrough = new Walkthrough();
+			string screen = walkthrough.Run("gui Points d'intérêt", "click 844 517", "wait 4", "click 926 715", "wait 5", "gui Vue aérienne", "gui Points d'intérêt", "screen");
+
+			Walkthrough.Near(new Vector3(10f, 6f, -10f), Walkthrough.Find("PointAndClickCamera").position);
+			Assert.DoesNotContain("WhiteMask", screen);
+			Assert.Contains("level0-normal", screen);
+		}
+
+		[Fact]
 		public void AFamilyOpensItsAtlasAndASwatchPutsItsMaterialOnTheTargets()
 		{
 			var walkthrough = new Walkthrough();

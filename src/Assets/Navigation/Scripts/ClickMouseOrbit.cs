@@ -108,17 +108,17 @@ namespace Assets.Navigation.Scripts
             // Mouvement doux du zoom
             float movez = Mathf.Lerp(0f, _move, Time.deltaTime * RatioSmoothMove);
             Vector3 az = transform.forward * movez;
-            transform.Translate(az, Space.Self);
+            transform.Translate(az, Space.World);
             var dist = Vector3.Distance(transform.position, Target.transform.position);
             if (dist > MaxDist || dist < MinDist || transform.position.y < Target.transform.position.y)
             {
-                transform.Translate(-az, Space.Self);
+                transform.Translate(-az, Space.World);
                 dist = Vector3.Distance(transform.position, Target.transform.position);
                 if (dist > MaxDist || dist < MinDist)
                     transform.Translate(
                         transform.forward*
                             Mathf.Lerp(0, dist > MaxDist ? dist - MaxDist : dist - MinDist, Time.deltaTime*RatioSmoothMove),
-                        Space.Self);
+                        Space.World);
             }
             _move -= movez;
 

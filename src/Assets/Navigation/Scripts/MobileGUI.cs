@@ -1,5 +1,7 @@
 using System;
 using Assets.elbeNorToolbox.Plugins.Extensions;
+using Assets.Scripts.BlueprintsViewer;
+using Assets.Scripts.MatSwitcher;
 using JetBrains.Annotations;
 using UnityEngine;
 
@@ -35,6 +37,8 @@ namespace Assets.Navigation.Scripts {
 
 		private NavigationManager _navigationManager;
 		private GroundPlaneManager _groundPlaneManager;
+		private BlueprintsViewer _blueprintsViewer;
+		private MatSwitcher _matSwitcher;
 
 		private bool _groundPlaneModeEnabled;
 		
@@ -113,6 +117,8 @@ namespace Assets.Navigation.Scripts {
 			GroundPlaneManager.EventClickedPin += OnGroundPlanePinClicked;
 
 			_navigationManager = GetComponent<NavigationManager>();
+			_blueprintsViewer = GetComponent<BlueprintsViewer>();
+			_matSwitcher = GetComponent<MatSwitcher>();
 			PointAndClickGraph.EventShouldSwitchToAutoMode += OnShouldSwitchToAutoMode;
 			PointAndClickMouse.EventWouldLikeToMove += OnWouldLikeToMove;
 
@@ -136,7 +142,7 @@ namespace Assets.Navigation.Scripts {
 		[UsedImplicitly]
 		private void Update() {
 			_navigationManager.MustDisableMouse = false;
-			_navigationManager.MustDisableAutoAnimations = false;
+			_navigationManager.MustDisableAutoAnimations = (_blueprintsViewer != null && _blueprintsViewer.IsShowingBlueprint) || (_matSwitcher != null && _matSwitcher.IsShowingAtlas);
 
 			_groundPlaneManager.MustDisableMouse = false;
 			_groundPlaneManager.Enabled = _groundPlaneModeEnabled;

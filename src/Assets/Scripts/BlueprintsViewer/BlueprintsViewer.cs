@@ -108,6 +108,24 @@ namespace Assets.Scripts.BlueprintsViewer
 			_currentPin		= -1;
 			_scaleFactor	= 1.0f;
 			_menuButtons	= new List<GUITexture>();
+			
+			NavigationManager.EventNavigationModeChanged += OnNavigationModeChanged;
+			OnNavigationModeChanged(GetComponent<NavigationManager>().CurrentNavigationMode);
+		}
+
+		[UsedImplicitly]
+		private void OnDestroy()
+		{
+			NavigationManager.EventNavigationModeChanged -= OnNavigationModeChanged;
+		}
+
+		private void OnNavigationModeChanged(NavigationManager.ENavigationMode navigationMode)
+		{
+			if (_isShowingBluePrint && navigationMode == NavigationManager.ENavigationMode.PointAndClickAuto)
+				HideBlueprint(toAuto: true);
+			else if (_isShowingBluePrint)
+				HideBlueprintExpress();
+			enabled = navigationMode == NavigationManager.ENavigationMode.PointAndClick || navigationMode == NavigationManager.ENavigationMode.PointAndClickAuto;
 		}
 
 		[UsedImplicitly]
@@ -132,6 +150,7 @@ namespace Assets.Scripts.BlueprintsViewer
 				return;
 			}
 			_currentPin = currentPin;
+			DestroyMenu();
 			
 			_currentTarget = _sceneSettings.Targets.FirstOrDefault(target => target.Cameras.Contains(currentPin));
 			if (_currentTarget != null)

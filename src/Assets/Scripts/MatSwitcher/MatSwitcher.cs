@@ -68,6 +68,21 @@ namespace Assets.Scripts.MatSwitcher
 
             _menuButtons = new List<GUITexture>();
             _atlasButtons = new List<GUITexture>();
+
+            NavigationManager.EventNavigationModeChanged += OnNavigationModeChanged;
+            OnNavigationModeChanged(GetComponent<NavigationManager>().CurrentNavigationMode);
+        }
+
+        [UsedImplicitly]
+        void OnDestroy()
+        {
+            NavigationManager.EventNavigationModeChanged -= OnNavigationModeChanged;
+        }
+
+        // only enabled in point and click and automatic modes
+        void OnNavigationModeChanged(NavigationManager.ENavigationMode navigationMode)
+        {
+            enabled = navigationMode == NavigationManager.ENavigationMode.PointAndClick || navigationMode == NavigationManager.ENavigationMode.PointAndClickAuto;
         }
 
         [UsedImplicitly]
@@ -93,6 +108,7 @@ namespace Assets.Scripts.MatSwitcher
             }
             
             _currentPin = currentPin;
+            DestroyMenu();
 
             // only get relevant targets for this pin
             _currentTargets = _sceneSettings.Targets.Where(target => target.Cameras.Contains(currentPin)).ToList();
