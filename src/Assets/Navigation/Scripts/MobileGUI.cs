@@ -142,7 +142,7 @@ namespace Assets.Navigation.Scripts {
 		[UsedImplicitly]
 		private void Update() {
 			_navigationManager.MustDisableMouse = false;
-			_navigationManager.MustDisableAutoAnimations = (_blueprintsViewer != null && _blueprintsViewer.IsShowingBlueprint) || (_matSwitcher != null && _matSwitcher.IsShowingAtlas);
+			_navigationManager.MustDisableAutoAnimations = _blueprintsViewer.IsShowingBlueprint || _matSwitcher.IsShowingAtlas;
 
 			_groundPlaneManager.MustDisableMouse = false;
 			_groundPlaneManager.Enabled = _groundPlaneModeEnabled;
