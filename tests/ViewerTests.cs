@@ -95,6 +95,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AJumpToAnotherPinWhileABlueprintIsShownLeavesTheCameraOnThatPin()
+		{
+			var walkthrough = new Walkthrough();
+			string screen = walkthrough.Run("gui Points d'intérêt", "click 844 517", "wait 4", "click 926 715", "wait 5", "url demo://scene=T2&pin=NavPin+%2305", "wait 3", "screen");
+
+			Transform camera = Walkthrough.Find("PointAndClickCamera");
+			Walkthrough.Near(new Vector3(-10f, 2f, 10f), camera.position);
+			Walkthrough.Near(new Vector3(0f, 150f, 0f), camera.eulerAngles);
+			Assert.DoesNotContain("WhiteMask", screen);
+			Assert.Equal(new[] { "texture GUI Switch Menu BG: bg0 [1003 747 1 1] a=0.5" }, Walkthrough.Lines(screen, "texture GUI Switch Menu"));
+		}
+
+		[Fact]
 		public void AFamilyOpensItsAtlasAndASwatchPutsItsMaterialOnTheTargets()
 		{
 			var walkthrough = new Walkthrough();

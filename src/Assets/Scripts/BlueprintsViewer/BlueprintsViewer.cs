@@ -124,7 +124,14 @@ namespace Assets.Scripts.BlueprintsViewer
 			if (_isShowingBluePrint && navigationMode == NavigationManager.ENavigationMode.PointAndClickAuto)
 				HideBlueprint(toAuto: true);
 			else if (_isShowingBluePrint)
+			{
+				if (_pacGraph.CurrentPin.GetID() != _currentPin)
+				{
+					_srcPos = _camera.transform.position;
+					_srcRot = _camera.transform.rotation;
+				}
 				HideBlueprintExpress();
+			}
 			enabled = navigationMode == NavigationManager.ENavigationMode.PointAndClick || navigationMode == NavigationManager.ENavigationMode.PointAndClickAuto;
 		}
 
