@@ -120,7 +120,7 @@ namespace Example
 					Frames(2);
 					break;
 				case "slider":
-					Host.SetSlider(string.Join(" ", words.Take(words.Length - 1)), Number(words.Last()));
+					Host.SetSlider(string.Join(" ", words.Take(words.Length - 1)), Number(words[words.Length - 1]));
 					Frames(2);
 					break;
 				case "gyro":

@@ -13,7 +13,7 @@ public static class EnumHelper
 	/// <param name="e">An enum value</param>
 	public static string ToDescription(this Enum e)
 	{
-		var descriptionAttribute = e.GetType().GetField(e.ToString()).GetCustomAttributes(false)
+		var descriptionAttribute = e.GetType().GetField(e.ToString())?.GetCustomAttributes(false)
 			.FirstOrDefault(attr => attr is DescriptionAttribute);
     
 		return descriptionAttribute != null ? (descriptionAttribute as DescriptionAttribute).Description : string.Empty;

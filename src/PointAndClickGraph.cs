@@ -199,7 +199,7 @@ public class PointAndClickGraph : MonoBehaviour
 		if (CurrentPin == pointAndClickPin)
 			return;
 		
-		bool decomposeTravelling = CurrentPin.DecomposedTravellings[CurrentPin.LinkedPins.IndexOf(pointAndClickPin)];
+		bool decomposeTravelling = CurrentPin != null && CurrentPin.DecomposedTravellings[CurrentPin.LinkedPins.IndexOf(pointAndClickPin)];
 
 		_startPosition = Camera.transform.position;
 		_startRotation = Camera.transform.rotation;

@@ -78,7 +78,8 @@ public class PointAndClickMouse : MonoBehaviour
 				AbsoluteRotationX -= (Input.mousePosition.x - _oldMousePos.x) * SensitivityX;
 				AbsoluteRotationY += (Input.mousePosition.y - _oldMousePos.y) * SensitivityY;
 				_oldMousePos = Input.mousePosition;
-				EventMoved();
+				if (EventMoved != null)
+					EventMoved();
 			}
 		}
 		else if (Input.GetMouseButtonDown(0) && EventWouldLikeToMove != null && !mustIgnoreMouse)

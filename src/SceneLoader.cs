@@ -37,7 +37,7 @@ public class SceneLoader : MonoBehaviour
         var t = 0f;
         while (t < _fadeDuration)
         {
-            gt.color = Color.Lerp(Color.clear, _visibleColor, t);
+            gt.color = Color.Lerp(Color.clear, _visibleColor, t / _fadeDuration);
             t += Time.deltaTime;
             yield return 0;
         }
@@ -62,7 +62,7 @@ public class SceneLoader : MonoBehaviour
         t = 0f;
         while (t < _fadeDuration)
         {
-            gt.color = Color.Lerp(_visibleColor, Color.clear, t);
+            gt.color = Color.Lerp(_visibleColor, Color.clear, t / _fadeDuration);
             t += Time.deltaTime;
             yield return 0;
         }

@@ -52,6 +52,11 @@ namespace Tests
 			var second = new Walkthrough("--data", first.Data);
 			Assert.Contains("gui grid: [Hauteur d'homme] | Points d'intérêt | Automatique", second.Screen());
 			Assert.Contains("gui grid: Vue aérienne | [Hauteur d'homme] | Points d'intérêt | Automatique", second.Run("key F1", "gui Défaut", "screen"));
+
+			File.WriteAllText(Path.Combine(first.Data, "navigation.config"), "<?xml version=\"1.0\"?><Settings><AerialModeEnabled>fal");
+			var third = new Walkthrough("--data", first.Data);
+			Assert.DoesNotContain("exception", third.Output);
+			Assert.Contains("gui grid: Vue aérienne | [Hauteur d'homme] | Points d'intérêt | Automatique", third.Screen());
 		}
 
 		[Fact]

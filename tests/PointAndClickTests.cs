@@ -80,6 +80,11 @@ namespace Tests
 			}
 
 			Assert.Equal(new[] { "NavPin #01", "NavPin #02", "NavPin #03", "NavPin #05", "NavPin #04" }, visited.Take(5));
+
+			walkthrough = new Walkthrough();
+			string output = walkthrough.Run("key F1", "gui Points d'intérêt", "slider Durée du déplacement 10", "gui Sauvegarder", PointsOfInterest, "click 179 384", "wait 1",
+				"key F1", "gui Points d'intérêt", "slider Durée du déplacement 1", "gui Sauvegarder", "gui Automatique", "wait 20");
+			Assert.DoesNotContain("exception", output);
 		}
 
 		[Fact]
@@ -178,6 +183,11 @@ namespace Tests
 
 			walkthrough = new Walkthrough();
 			Assert.Contains("level loaded: T2", walkthrough.Run("click 100 518", "click 546 520", "wait 3"));
+
+			walkthrough = new Walkthrough();
+			GameObject.Find("NavPin #06").GetComponent<SceneSwitcherPin>().FadeDuration = 2f;
+			Assert.Contains("texture SceneLoader: loading [0 0 1024 768] a=0.26", walkthrough.Run(PointsOfInterest, "click 578 384", "wait 1", "screen"));
+			Assert.Contains("texture SceneLoader: loading [0 0 1024 768] a=0.25", walkthrough.Run("wait 2.5", "screen"));
 		}
 
 		[Fact]

@@ -38,6 +38,7 @@ namespace Tests
 
 			Assert.Equal("unknown command: scren\n", walkthrough.Run("scren").Replace("\r", string.Empty));
 			Assert.Equal("cannot read: key Escap\n", walkthrough.Run("key Escap").Replace("\r", string.Empty));
+			Assert.Equal("cannot read: slider\n", walkthrough.Run("slider").Replace("\r", string.Empty));
 			Assert.Contains("camera WalkCamera", walkthrough.Screen());
 		}
 	}

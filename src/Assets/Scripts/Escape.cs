@@ -50,7 +50,7 @@ namespace Assets.Scripts
 			if (!AllowClickExit || Event.current.type != EventType.MouseDown ||
 				!_exitZone.Contains(Event.current.mousePosition))
 				return;
-			if (++_exitClicks == MinNbClicks)
+			if (System.Threading.Interlocked.Increment(ref _exitClicks) == MinNbClicks)
 			{
 				Exit();
 			}
@@ -59,7 +59,7 @@ namespace Assets.Scripts
 			timer.AutoReset = false;
 			timer.Enabled	= true;
 			timer.Interval	= ClickExitDelay * 1000.0f;
-			timer.Elapsed	+= (sender, args) => { ((Timer) sender).Dispose(); _exitClicks = 0; };
+			timer.Elapsed	+= (sender, args) => { ((Timer) sender).Dispose(); System.Threading.Interlocked.Exchange(ref _exitClicks, 0); };
 			timer.Start();
 		}
 

@@ -13,6 +13,11 @@ namespace Assets.AppSwitcher.Scripts
 		{
 			Assets.CustomSchemeHandler.Scripts.CustomSchemeHandler.EventCustomSchemeInvoked	+=	OnCustomSchemeInvoked;
 		}
+		[UsedImplicitly]
+		private void OnDestroy()
+		{
+			Assets.CustomSchemeHandler.Scripts.CustomSchemeHandler.EventCustomSchemeInvoked	-=	OnCustomSchemeInvoked;
+		}
 		/// <summary>
 		/// Custom scheme récupéré, afficher le point d'entrée transmis
 		/// </summary>

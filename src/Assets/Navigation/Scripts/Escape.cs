@@ -32,7 +32,7 @@ namespace Assets.Navigation.Scripts
 			if(!AllowClickExit || Event.current.type != EventType.MouseDown || !_exitZone.Contains(Event.current.mousePosition))
 				return;
 		
-			if(++_exitClicks == MinNbClicks)
+			if(System.Threading.Interlocked.Increment(ref _exitClicks) == MinNbClicks)
 			{
 				Exit();
 			}
@@ -46,7 +46,7 @@ namespace Assets.Navigation.Scripts
 			timer.Elapsed += (sender, args) =>
 			  {
 				  ((Timer)sender).Dispose();
-				  _exitClicks = 0;
+				  System.Threading.Interlocked.Exchange(ref _exitClicks, 0);
 			  };
 			timer.Start();
 		}

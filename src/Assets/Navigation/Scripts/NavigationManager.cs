@@ -557,7 +557,12 @@ namespace Assets.Navigation.Scripts {
 
                 using (var fs = new StreamReader(_configFilePath)) {
                     var serializer = new XmlSerializer(typeof(Settings));
-                    obj = serializer.Deserialize(XmlReader.Create(fs, new XmlReaderSettings { XmlResolver = null }));
+                    try {
+                        obj = serializer.Deserialize(XmlReader.Create(fs, new XmlReaderSettings { XmlResolver = null }));
+                    }
+                    catch (InvalidOperationException) {
+                        // Fichier illisible : configuration par défaut
+                    }
                 }
             }
 
@@ -612,7 +617,7 @@ namespace Assets.Navigation.Scripts {
                 };
                 FPSCtrl.DecalHeight = _currentSettings.FPSHeight * _currentSettings.GeneralScale;
             }
-            if (PointAndClickGraph != null) {
+            if (PointAndClickCamera != null && PointAndClickGraph != null) {
                 var pc = PointAndClickCamera.GetComponent<PointAndClickMouse>();
                 pc.SensitivityX = (_currentSettings.PointAndClickMouseInvertH ? -1 : 1) * _currentSettings.PointAndClickMouseRotateSpeed;
                 pc.SensitivityY = (_currentSettings.PointAndClickMouseInvertV ? -1 : 1) * _currentSettings.PointAndClickMouseRotateSpeed;

@@ -42,7 +42,7 @@ namespace Assets.Navigation.Scripts
             quaterion.w *= -1;
             quaterion = _cameraBaseOrientation * quaterion;
 
-            if (Mathf.Abs(Quaternion.Angle(transform.rotation, quaterion)) > MANUAL_MOVE_THRESHOLD)
+            if (Mathf.Abs(Quaternion.Angle(transform.rotation, quaterion)) > MANUAL_MOVE_THRESHOLD && EventMoved != null)
                 EventMoved();
 
             transform.rotation = quaterion;

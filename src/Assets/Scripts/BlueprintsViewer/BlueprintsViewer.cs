@@ -393,8 +393,8 @@ namespace Assets.Scripts.BlueprintsViewer
 			
 			for (float t = 0.0f; t <= this.BlueprintFadeDuration; t += Time.deltaTime)
 			{
-				wmMat.color	= Color.Lerp(wmSrcColor, wmDstColor, t);
-				bpMat.color	= Color.Lerp(bpSrcColor, bpDstColor, t);
+				wmMat.color	= Color.Lerp(wmSrcColor, wmDstColor, t / this.BlueprintFadeDuration);
+				bpMat.color	= Color.Lerp(bpSrcColor, bpDstColor, t / this.BlueprintFadeDuration);
 				yield return new WaitForEndOfFrame();
 			}
 			wmMat.color	= wmDstColor;
@@ -417,8 +417,8 @@ namespace Assets.Scripts.BlueprintsViewer
 			
 			for (float t = 0.0f; !express && t <= this.BlueprintFadeDuration; t += Time.deltaTime)
 			{
-				wmMat.color	= Color.Lerp(wmSrcColor, wmDstColor, t);
-				bpMat.color	= Color.Lerp(bpSrcColor, bpDstColor, t);
+				wmMat.color	= Color.Lerp(wmSrcColor, wmDstColor, t / this.BlueprintFadeDuration);
+				bpMat.color	= Color.Lerp(bpSrcColor, bpDstColor, t / this.BlueprintFadeDuration);
 				yield return new WaitForEndOfFrame();
 			}
 			wmMat.color	= wmDstColor;
@@ -443,8 +443,8 @@ namespace Assets.Scripts.BlueprintsViewer
 			
 			for (float t = 0.0f; t <= this.BlueprintFadeDuration; t += Time.deltaTime)
 			{
-				oldBpMat.color	= Color.Lerp(oldBpSrcColor, oldBpDstColor, t);
-				newBpMat.color	= Color.Lerp(newBpSrcColor, newBpDstColor, t);
+				oldBpMat.color	= Color.Lerp(oldBpSrcColor, oldBpDstColor, t / this.BlueprintFadeDuration);
+				newBpMat.color	= Color.Lerp(newBpSrcColor, newBpDstColor, t / this.BlueprintFadeDuration);
 				yield return new WaitForEndOfFrame();
 			}
 			oldBpMat.color	= oldBpDstColor;

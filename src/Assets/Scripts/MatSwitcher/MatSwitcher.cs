@@ -79,10 +79,10 @@ namespace Assets.Scripts.MatSwitcher
             NavigationManager.EventNavigationModeChanged -= OnNavigationModeChanged;
         }
 
-        // only enabled in point and click and automatic modes
+        // only enabled in point and click and automatic modes, with its settings and graph
         void OnNavigationModeChanged(NavigationManager.ENavigationMode navigationMode)
         {
-            enabled = navigationMode == NavigationManager.ENavigationMode.PointAndClick || navigationMode == NavigationManager.ENavigationMode.PointAndClickAuto;
+            enabled = _sceneSettings != null && _pacGraph != null && (navigationMode == NavigationManager.ENavigationMode.PointAndClick || navigationMode == NavigationManager.ENavigationMode.PointAndClickAuto);
         }
 
         [UsedImplicitly]
