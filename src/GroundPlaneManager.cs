@@ -32,12 +32,12 @@ public class GroundPlaneManager : MonoBehaviour
     void Awake()
     {
         // scale the pin visual accordingly
-        var toScale = new Vector2(PinVisual.pixelInset.width * 1F, PinVisual.pixelInset.height * 1F);
+        var toScale = new Vector2(PinVisual.pixelInset.width, PinVisual.pixelInset.height);
         PinVisual = (GUITexture)Instantiate(PinVisual, -1000F * Vector3.left, Quaternion.identity);
         PinVisual.pixelInset = new Rect(-toScale.x / 2, -toScale.y / 2, toScale.x, toScale.y);
 
         // scale the pin scene switch visual accordingly
-        toScale = new Vector2(SceneSwitchVisual.pixelInset.width * 1F, SceneSwitchVisual.pixelInset.height * 1F);
+        toScale = new Vector2(SceneSwitchVisual.pixelInset.width, SceneSwitchVisual.pixelInset.height);
         SceneSwitchVisual = (GUITexture)Instantiate(SceneSwitchVisual, -1000F * Vector3.left, Quaternion.identity);
         SceneSwitchVisual.pixelInset = new Rect(-toScale.x / 2, -toScale.y / 2, toScale.x, toScale.y);
 

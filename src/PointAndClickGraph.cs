@@ -68,7 +68,7 @@ public class PointAndClickGraph : MonoBehaviour
 	void Awake()
 	{
 		NavigationPinPrefab = (GUITexture)Instantiate(NavigationPinPrefab, -1000f * Vector3.left, Quaternion.identity);
-		NavigationPinPrefab.pixelInset = new Rect(-(NavigationPinPrefab.pixelInset.width * 1f) / 2, -(NavigationPinPrefab.pixelInset.height * 1f) / 2, NavigationPinPrefab.pixelInset.width * 1f, NavigationPinPrefab.pixelInset.height * 1f);
+		NavigationPinPrefab.pixelInset = new Rect(-NavigationPinPrefab.pixelInset.width / 2, -NavigationPinPrefab.pixelInset.height / 2, NavigationPinPrefab.pixelInset.width, NavigationPinPrefab.pixelInset.height);
 
 		List<PointAndClickPin> graphPins = PointAndClickPins;
 		graphPins.ForEach((PointAndClickPin np) => np.camera.enabled = false);

@@ -74,10 +74,10 @@ namespace Assets.Navigation.Scripts {
 		private void Awake() {
 			_menuBG = new GameObject("GUI BG").AddComponent<GUITexture>();
 			_menuBG.transform.PrepareForGUI(1f);
-			_menuBG.PrepareForAlignment(Background, GUITextureExtension.EAlignment.TopLeft, MenuPos * 1f, BackgroundSize * 1f);
+			_menuBG.PrepareForAlignment(Background, GUITextureExtension.EAlignment.TopLeft, MenuPos, BackgroundSize);
 
-			var buttonSize = NavButtonsSize * 1f;
-			var cursor = (ButtonsInset + MenuPos) * 1f;
+			var buttonSize = NavButtonsSize;
+			var cursor = ButtonsInset + MenuPos;
 			var buttons = new[] { AerialButton, InterestPointsButton, GroundPlaneButton, AutomaticButton };
 
 			foreach(var b in buttons) {
@@ -86,17 +86,17 @@ namespace Assets.Navigation.Scripts {
 				navButton.transform.PrepareForGUI(2f);
 				navButton.PrepareForAlignment(b.Normal, GUITextureExtension.EAlignment.TopLeft, cursor, buttonSize);
 
-				cursor.y += buttonSize.y + ButtonsSpacing * 1f;
+				cursor.y += buttonSize.y + ButtonsSpacing;
 
 				b.Texture = navButton;
 			}
 
 			_modeBG = new GameObject("GUI Control Mode BG").AddComponent<GUITexture>();
 			_modeBG.transform.PrepareForGUI(1f);
-			_modeBG.PrepareForAlignment(ModeBackground, GUITextureExtension.EAlignment.TopLeft, ModeMenuPos * 1f, ModeBackgroundSize * 1f);
+			_modeBG.PrepareForAlignment(ModeBackground, GUITextureExtension.EAlignment.TopLeft, ModeMenuPos, ModeBackgroundSize);
 
-			buttonSize = ModeButtonsSize * 1f;
-			cursor = (ModeButtonsInset + ModeMenuPos) * 1f;
+			buttonSize = ModeButtonsSize;
+			cursor = ModeButtonsInset + ModeMenuPos;
 			buttons = new[] {TactileButton, ImmersiveButton};
 
 			foreach(var b in buttons) {
@@ -105,7 +105,7 @@ namespace Assets.Navigation.Scripts {
 				controlButton.transform.PrepareForGUI(2f);
 				controlButton.PrepareForAlignment(b.Normal, GUITextureExtension.EAlignment.TopLeft, cursor, buttonSize);
 
-				cursor.y += buttonSize.y + ButtonsSpacing * 1f;
+				cursor.y += buttonSize.y + ButtonsSpacing;
 
 				b.Texture = controlButton;
 			}
