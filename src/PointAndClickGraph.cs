@@ -28,7 +28,7 @@ public class PointAndClickGraph : MonoBehaviour
 	[HideInInspector]
 	public PointAndClickPin CurrentPin;
 	[HideInInspector]
-	public PointAndClickGraph.ECameraMoveMode CameraMode;
+	public ECameraMoveMode CameraMode;
 	[HideInInspector]
 	public bool SwitchToAutoModeEnabled;
 	[HideInInspector]
@@ -81,7 +81,7 @@ public class PointAndClickGraph : MonoBehaviour
 		_pointAndClickMouse.MaximumX = 180f;
 		_pointAndClickMouse.MinimumY = -90f;
 		_pointAndClickMouse.MaximumY = 90f;
-		_pointAndClickMouse.LockCamera = CameraMode != PointAndClickGraph.ECameraMoveMode.Free;
+		_pointAndClickMouse.LockCamera = CameraMode != ECameraMoveMode.Free;
 
 		PointAndClickMouse.EventMoved += WaitBeforeSwitchingToAutoMode;
 		Assets.Navigation.Scripts.PointAndClickGyro.EventMoved += WaitBeforeSwitchingToAutoMode;
@@ -90,7 +90,7 @@ public class PointAndClickGraph : MonoBehaviour
 	void Start()
 	{
 		InitCameraPosition(PointAndClickPins.Any(np => np.IsFirst) ? PointAndClickPins.First(np => np.IsFirst) : PointAndClickPins.FirstOrDefault());
-		if (CameraMode != PointAndClickGraph.ECameraMoveMode.Auto)
+		if (CameraMode != ECameraMoveMode.Auto)
 			return;
 		StopCoroutine("AutoCameraChange");
 		StartCoroutine("AutoCameraChange");
@@ -105,7 +105,7 @@ public class PointAndClickGraph : MonoBehaviour
 		Assets.Navigation.Scripts.PointAndClickGyro.EventMoved -= WaitBeforeSwitchingToAutoMode;
 	}
 
-	public void ChangeCameraMode(PointAndClickGraph.ECameraMoveMode cameraMoveMode, bool force = false, PointAndClickPin destination = null)
+	public void ChangeCameraMode(ECameraMoveMode cameraMoveMode, bool force = false, PointAndClickPin destination = null)
 	{
 		CameraMode = cameraMoveMode;
 		_mustChangeMouseLook = true;
@@ -114,7 +114,7 @@ public class PointAndClickGraph : MonoBehaviour
 		{
 			InitCameraPosition(destination);
 		}
-		else if (CameraMode != PointAndClickGraph.ECameraMoveMode.Auto)
+		else if (CameraMode != ECameraMoveMode.Auto)
 		{
 			if (CurrentPin != null)
 				CurrentPin.ShowTargets();
@@ -181,7 +181,7 @@ public class PointAndClickGraph : MonoBehaviour
 		CurrentPin = pointAndClickPin;
 		if (EventPinChanged != null)
 			EventPinChanged(CurrentPin);
-		if (CameraMode != PointAndClickGraph.ECameraMoveMode.Auto)
+		if (CameraMode != ECameraMoveMode.Auto)
 			CurrentPin.ShowTargets();
 		_mustChangeMouseLook = true;
 
@@ -207,7 +207,7 @@ public class PointAndClickGraph : MonoBehaviour
 
 		_destinationPosition = pointAndClickPin.transform.position;
 		_destinationRotation =	pointAndClickPin.UseCamOrientation ||
-								CameraMode == PointAndClickGraph.ECameraMoveMode.Auto ?
+								CameraMode == ECameraMoveMode.Auto ?
 									pointAndClickPin.transform.rotation :
 									Quaternion.LookRotation(_destinationPosition - _startPosition, Vector3.up); 
 		_destinationFOV = pointAndClickPin.camera.fieldOfView;
@@ -262,7 +262,7 @@ public class PointAndClickGraph : MonoBehaviour
 				Camera.transform.position = Vector3.Lerp(_startPosition, _destinationPosition, globalEval);
 
 			Camera.transform.rotation = Quaternion.Lerp(_startRotation, _destinationRotation, globalEval);
-			if (destination.UseCamFOV || CameraMode == PointAndClickGraph.ECameraMoveMode.Auto)
+			if (destination.UseCamFOV || CameraMode == ECameraMoveMode.Auto)
 				Camera.fieldOfView = Mathf.Lerp(_startFOV, _destinationFOV, globalEval);
 
 			t += Time.deltaTime;
@@ -273,7 +273,7 @@ public class PointAndClickGraph : MonoBehaviour
 		CurrentPin = destination;
 		if (EventPinChanged != null)
 			EventPinChanged(CurrentPin);
-		if (CameraMode != PointAndClickGraph.ECameraMoveMode.Auto)
+		if (CameraMode != ECameraMoveMode.Auto)
 			CurrentPin.ShowTargets();
 		_mustChangeMouseLook = true;
 
@@ -285,12 +285,12 @@ public class PointAndClickGraph : MonoBehaviour
 	{
 		if (!_mustChangeMouseLook)
 			return;
-		_pointAndClickMouse.LockCamera = (CameraMode != PointAndClickGraph.ECameraMoveMode.Free);
+		_pointAndClickMouse.LockCamera = (CameraMode != ECameraMoveMode.Free);
 		_mustChangeMouseLook = false;
 
 		if (CurrentPin == null)
 			return;
-		if (CameraMode == PointAndClickGraph.ECameraMoveMode.Free)
+		if (CameraMode == ECameraMoveMode.Free)
 			return;
 		Camera.transform.rotation = CurrentPin.transform.rotation;
 		_pointAndClickMouse.ResetOrigin();
@@ -316,7 +316,7 @@ public class PointAndClickGraph : MonoBehaviour
 	IEnumerator AutoCameraChange(bool force = false)
 	{
 		yield return new WaitForSeconds(CameraAnimationDuration);
-		while (CameraMode == PointAndClickGraph.ECameraMoveMode.Auto && (!IsShowingOptions || !MustDisableMouse || force))
+		while (CameraMode == ECameraMoveMode.Auto && (!IsShowingOptions || !MustDisableMouse || force))
 		{
 			force = false;
 			if (MustDisableAutoAnimations)
@@ -325,11 +325,11 @@ public class PointAndClickGraph : MonoBehaviour
 				SetDestination(PointAndClickPins.First(np => np.IsFirst));
 			else
 			{
-				var array = from lp in CurrentPin.LinkedPins
+				var candidates = from lp in CurrentPin.LinkedPins
 							where lp.GetComponent<SceneSwitcherPin>() == null && lp.GetComponent<Assets.AppSwitcher.Scripts.AppSwitcherPin>() == null
 							select new { Pin = lp, Visited = _history.Contains(lp) } into a
 							select new { a.Pin, Priority = a.Visited ? _history.FindIndex(h => h == a.Pin) : _historySize };
-				SetDestination(array.OrderByDescending(t => t.Priority).First().Pin);
+				SetDestination(candidates.OrderByDescending(t => t.Priority).First().Pin);
 			}
 
 			yield return new WaitForSeconds(CameraChangeDelay + CameraAnimationDuration);
