@@ -106,10 +106,10 @@ public class GroundPlaneManager : MonoBehaviour
                 return;
             }
 
-            var pacPin = targetPin.GetComponent<SceneSwitcherPin>();
-            if (pacPin != null)
+            var sceneSwitcherPin = targetPin.GetComponent<SceneSwitcherPin>();
+            if (sceneSwitcherPin != null)
             {
-                pacPin.Switch();
+                sceneSwitcherPin.Switch();
                 return;
             }
             
