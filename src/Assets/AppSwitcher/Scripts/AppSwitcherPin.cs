@@ -50,11 +50,10 @@ namespace Assets.AppSwitcher.Scripts
 		private void Switch()
 		{
 			const string scheme = "{0}://{1}";
-				string target	= TargetApp;
 			var data		= new Dictionary<string, string>
 			  {{"scene", TargetScene},
 			  {"pin", TargetPin}};
-			Application.OpenURL(string.Format(scheme, target, URLHelper.DataToParameters(data)));
+			Application.OpenURL(string.Format(scheme, TargetApp, URLHelper.DataToParameters(data)));
 		}
 	}
 }

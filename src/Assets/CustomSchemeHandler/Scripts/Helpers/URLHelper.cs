@@ -24,7 +24,7 @@ namespace Assets.CustomSchemeHandler.Scripts.Helpers
 		public static Dictionary<string, string> ParametersToData(string parameters)
 		{
 			return parameters.Split('&')
-				.Select<string, string[]>(pair => pair.Split('='))
+				.Select(pair => pair.Split('='))
 				.ToDictionary(splitPair => WWW.UnEscapeURL(splitPair[0]), splitPair => splitPair.Length > 1 ? WWW.UnEscapeURL(splitPair[1]) : string.Empty);
 		}
 	}
