@@ -209,21 +209,6 @@ namespace Assets.Navigation.Scripts {
             GUILayout.BeginArea(GUIPlayArea);
             GUILayout.BeginHorizontal();
 
-            // Buttons
-            var navigationBtnNames = new List<string>();
-            if (_currentSettings.AerialModeEnabled && AerialCamera != null) {
-                navigationBtnNames.Add(ENavigationMode.Aerial.ToDescription());
-            }
-            if (_currentSettings.FPSModeEnabled && FPSCamera != null) {
-                navigationBtnNames.Add(ENavigationMode.FPS.ToDescription());
-            }
-            if (_currentSettings.PointAndClickModeEnabled && PointAndClickCamera != null && PointAndClickGraph != null) {
-                navigationBtnNames.Add(ENavigationMode.PointAndClick.ToDescription());
-            }
-            if (_currentSettings.AutoPointAndClickModeEnabled && PointAndClickCamera != null && PointAndClickGraph != null) {
-                navigationBtnNames.Add(ENavigationMode.PointAndClickAuto.ToDescription());
-            }
-
             var enabledModes = EnabledNavigationModes(_currentSettings);
             var selectedIndex = enabledModes.IndexOf(_currentNavigationMode);
 
@@ -279,8 +264,7 @@ namespace Assets.Navigation.Scripts {
             GUILayout.Space(40);
 
             // Create tabs
-            List<string> tabs;
-            tabs = new List<string> {
+            var tabs = new List<string> {
                     "Général"
                     // Add cameras names
                 };
@@ -567,7 +551,7 @@ namespace Assets.Navigation.Scripts {
             }
 
             if (obj != null) {
-                ApplyConfiguration((NavigationManager.Settings) obj);
+                ApplyConfiguration((Settings) obj);
             }
             else {
                 ResetToDefaultConfiguration();
