@@ -54,8 +54,7 @@ namespace Assets.Scripts
 			{
 				Exit();
 			}
-			Timer timer;
-			timer			= new Timer();
+			var timer		= new Timer();
 			timer.AutoReset = false;
 			timer.Enabled	= true;
 			timer.Interval	= ClickExitDelay * 1000.0f;
