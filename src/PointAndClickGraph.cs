@@ -325,11 +325,11 @@ public class PointAndClickGraph : MonoBehaviour
 				SetDestination(PointAndClickPins.First(np => np.IsFirst));
 			else
 			{
-				var candidates = from lp in CurrentPin.LinkedPins
+				var links = from lp in CurrentPin.LinkedPins
 							where lp.GetComponent<SceneSwitcherPin>() == null && lp.GetComponent<Assets.AppSwitcher.Scripts.AppSwitcherPin>() == null
 							select new { Pin = lp, Visited = _history.Contains(lp) } into a
 							select new { a.Pin, Priority = a.Visited ? _history.FindIndex(h => h == a.Pin) : _historySize };
-				SetDestination(candidates.OrderByDescending(t => t.Priority).First().Pin);
+				SetDestination(links.OrderByDescending(t => t.Priority).First().Pin);
 			}
 
 			yield return new WaitForSeconds(CameraChangeDelay + CameraAnimationDuration);
